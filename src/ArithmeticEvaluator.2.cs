@@ -1,7 +1,7 @@
 using System;
 
 public partial class ArithmeticEvaluator {
-	private BoxedValue FoldXor(BoxedValue left, BoxedValue right) {
+	public BoxedValue FoldXor(BoxedValue left, BoxedValue right) {
 		// Both operands are brought to one common type code before the operation is chosen.
 		switch (MergeTypeCodes(left, right)) {
 		case TypeCode.Int32:
@@ -17,7 +17,7 @@ public partial class ArithmeticEvaluator {
 		}
 	}
 
-	private BoxedValue FoldOr(BoxedValue left, BoxedValue right) {
+	public BoxedValue FoldOr(BoxedValue left, BoxedValue right) {
 		switch (MergeTypeCodes(left, right)) {
 		case TypeCode.Int32:
 			return new Int32Value(left.ToInt322() | right.ToInt322());
@@ -32,7 +32,7 @@ public partial class ArithmeticEvaluator {
 		}
 	}
 
-	private BoxedValue FoldAnd(BoxedValue left, BoxedValue right) {
+	public BoxedValue FoldAnd(BoxedValue left, BoxedValue right) {
 		switch (MergeTypeCodes(left, right)) {
 		case TypeCode.Int32:
 			return new Int32Value(left.ToInt322() & right.ToInt322());
@@ -47,7 +47,7 @@ public partial class ArithmeticEvaluator {
 		}
 	}
 
-	private int CompareOperands(BoxedValue left, BoxedValue right, bool unsigned, int defaultResult) {
+	public int CompareOperands(BoxedValue left, BoxedValue right, bool unsigned, int defaultResult) {
 		// This value comes back unchanged, clamped to -1, 0 or 1, when neither operand has a
 		// recognised type code.
 		int result = defaultResult;
@@ -93,7 +93,7 @@ public partial class ArithmeticEvaluator {
 		return 0;
 	}
 
-	private BoxedValue FoldComplement(BoxedValue value) {
+	public BoxedValue FoldComplement(BoxedValue value) {
 		TypeCode typeCode = value.GetTypeCode();
 		// Complement is defined only for integer types; floating-point values throw.
 		if (typeCode == TypeCode.Int32)
@@ -103,7 +103,7 @@ public partial class ArithmeticEvaluator {
 		throw new InvalidOperationException();
 	}
 
-	private BoxedValue FoldNegate(BoxedValue value) {
+	public BoxedValue FoldNegate(BoxedValue value) {
 		switch (value.GetTypeCode()) {
 		case TypeCode.Int32:
 			// Negating int.MinValue gives int.MinValue again in an unchecked context.
@@ -119,7 +119,7 @@ public partial class ArithmeticEvaluator {
 		}
 	}
 
-	private BoxedValue FoldShiftRight(BoxedValue left, BoxedValue right, bool unsigned) {
+	public BoxedValue FoldShiftRight(BoxedValue left, BoxedValue right, bool unsigned) {
 		TypeCode typeCode = left.GetTypeCode();
 		if (typeCode == TypeCode.Int32) {
 			if (unsigned)
@@ -134,7 +134,7 @@ public partial class ArithmeticEvaluator {
 		throw new InvalidOperationException();
 	}
 
-	private BoxedValue FoldShiftLeft(BoxedValue left, BoxedValue right) {
+	public BoxedValue FoldShiftLeft(BoxedValue left, BoxedValue right) {
 		TypeCode typeCode = left.GetTypeCode();
 		// Only the low five bits of the count are used for 32-bit values.
 		if (typeCode == TypeCode.Int32)

@@ -5,8 +5,20 @@ using System.Runtime.InteropServices;
 
 public partial class ArithmeticEvaluator
 {
-    private sealed partial class DelegatingNode : ValueAccessorBase
+    public sealed partial class DelegatingNode : ValueAccessorBase
     {
+        private BoxedValue Target;
+
+        public DelegatingNode(BoxedValue target)
+        {
+            Target = target;
+        }
+
+        public override Type GetClrType()
+        {
+            return Target.GetClrType();
+        }
+
         public override BoxedValue Copy()
         {
             // The copy points at the same target, so writes through either node reach the same
@@ -31,10 +43,16 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed partial class PairNode : ValueAccessorBase
+    public sealed partial class PairNode : ValueAccessorBase
     {
         private BoxedValue First;
         private BoxedValue Second;
+
+        public PairNode(BoxedValue first, BoxedValue second)
+        {
+            First = first;
+            Second = second;
+        }
 
         public override Type GetClrType()
         {
@@ -69,10 +87,16 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed partial class FieldNode : ValueAccessorBase
+    public sealed partial class FieldNode : ValueAccessorBase
     {
         private FieldInfo Field;
         private object Instance;
+
+        public FieldNode(FieldInfo field, object instance)
+        {
+            Field = field;
+            Instance = instance;
+        }
 
         public override Type GetClrType()
         {
@@ -97,7 +121,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed class ArrayElementNode : ValueAccessorBase
+    public sealed class ArrayElementNode : ValueAccessorBase
     {
         private System.Array Array;
         private int Index;
@@ -156,9 +180,14 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed partial class MethodNode : ObjectFrame
+    public sealed partial class MethodNode : ObjectFrame
     {
         private MethodBase Method;
+
+        public MethodNode(MethodBase method)
+        {
+            Method = method;
+        }
 
         public override Type GetClrType()
         {
@@ -193,10 +222,16 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed partial class IntPtrValue : ObjectFrame
+    public sealed partial class IntPtrValue : ObjectFrame
     {
         private IntPtr Pointer;
         private BoxedValue Inner;
+
+        public IntPtrValue(IntPtr value)
+        {
+            Pointer = value;
+            Inner = CreatePointerNode(Pointer);
+        }
 
         private static BoxedValue CreatePointerNode(IntPtr value)
         {
@@ -315,7 +350,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed class UIntPtrNode : ObjectFrame
+    public sealed class UIntPtrNode : ObjectFrame
     {
         private UIntPtr Value;
         private BoxedValue Inner;
@@ -443,7 +478,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed class EnumNode : ObjectFrame
+    public sealed class EnumNode : ObjectFrame
     {
         private System.Enum Enum;
         private BoxedValue Inner;
@@ -617,10 +652,16 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    private sealed partial class PointerReference : ValueAccessorBase
+    public sealed partial class PointerReference : ValueAccessorBase
     {
         private IntPtr Pointer;
         private System.Type ValueType;
+
+        public PointerReference(IntPtr pointer, System.Type valueType)
+        {
+            Pointer = pointer;
+            ValueType = valueType;
+        }
 
         public override Type GetClrType()
         {
@@ -649,6 +690,11 @@ public partial class ArithmeticEvaluator
                 return Marshal.PtrToStructure(Pointer, ValueType);
             }
             throw new InvalidOperationException();
+        }
+
+        public override void SetValue(object value)
+        {
+            Marshal.StructureToPtr(value, Pointer, false);
         }
     }
 }

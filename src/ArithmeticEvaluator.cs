@@ -8,7 +8,7 @@ public partial class ArithmeticEvaluator
     /// arithmetic width, and the flags pick checked versus wrapping and signed versus unsigned
     /// operands.
     /// </summary>
-    private unsafe BoxedValue Subtract(BoxedValue left, BoxedValue right, bool checkOverflow, bool isUnsigned)
+    public unsafe BoxedValue Subtract(BoxedValue left, BoxedValue right, bool checkOverflow, bool isUnsigned)
     {
         TypeCode typeCode = MergeTypeCodes(left, right);
         switch (typeCode)
@@ -124,7 +124,7 @@ public partial class ArithmeticEvaluator
     /// Multiplication has no pointer cases, so a pointer operand reaches the default branch and
     /// throws.
     /// </summary>
-    private BoxedValue Multiply(BoxedValue left, BoxedValue right, bool checkOverflow, bool isUnsigned)
+    public BoxedValue Multiply(BoxedValue left, BoxedValue right, bool checkOverflow, bool isUnsigned)
     {
         TypeCode typeCode = MergeTypeCodes(left, right);
         switch (typeCode)
@@ -170,9 +170,7 @@ public partial class ArithmeticEvaluator
                 {
                     float a = (isUnsigned ? left.Normalize() : left).ToSingle();
                     float b = (isUnsigned ? right.Normalize() : right).ToSingle();
-                    // Single operands produce a DoubleValue here, while Subtract and Divide
-                    // produce a FloatValue for the same type code.
-                    return new DoubleValue(a * b);
+                    return new FloatValue(a * b);
                 }
             case TypeCode.Double:
                 {
@@ -189,7 +187,7 @@ public partial class ArithmeticEvaluator
     /// Division has no overflow flag: integer division by zero throws DivideByZeroException, and
     /// the signed form also throws OverflowException for int.MinValue / -1 or long.MinValue / -1.
     /// </summary>
-    private BoxedValue Divide(BoxedValue left, BoxedValue right, bool isUnsigned)
+    public BoxedValue Divide(BoxedValue left, BoxedValue right, bool isUnsigned)
     {
         TypeCode typeCode = MergeTypeCodes(left, right);
         switch (typeCode)
@@ -252,7 +250,7 @@ public partial class ArithmeticEvaluator
     /// Unlike the other operations, the type code comes only from the left operand, and the right
     /// one is converted to the same width; floating and pointer operands throw.
     /// </summary>
-    private BoxedValue Remainder(BoxedValue left, BoxedValue right, bool isUnsigned)
+    public BoxedValue Remainder(BoxedValue left, BoxedValue right, bool isUnsigned)
     {
         TypeCode typeCode = left.GetTypeCode();
         if (typeCode == TypeCode.Int32)
@@ -284,5 +282,25 @@ public partial class ArithmeticEvaluator
             return new Int64Constant(x % y);
         }
         throw new InvalidOperationException();
+    }
+
+    /// <summary>
+    /// Gives the wider of the two operands' type codes, in the order Int32 &lt; UInt32 &lt; Int64
+    /// &lt; UInt64 &lt; Single &lt; Double; any other code is passed on, so it reaches the
+    /// operation's default branch.
+    /// </summary>
+    private static TypeCode MergeTypeCodes(BoxedValue left, BoxedValue right)
+    {
+        TypeCode leftType = left.GetTypeCode();
+        TypeCode rightType = right.GetTypeCode();
+        if (leftType < TypeCode.Int32 || leftType > TypeCode.Double)
+        {
+            return leftType;
+        }
+        if (rightType < TypeCode.Int32 || rightType > TypeCode.Double)
+        {
+            return rightType;
+        }
+        return leftType > rightType ? leftType : rightType;
     }
 }
