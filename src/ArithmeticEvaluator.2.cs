@@ -5,9 +5,9 @@ public partial class ArithmeticEvaluator {
 		// Both operands are brought to one common type code before the operation is chosen.
 		switch (MergeTypeCodes(left, right)) {
 		case TypeCode.Int32:
-			return new Int32Value(left.ToInt322() ^ right.ToInt322());
+			return new Int32Value(left.ToInt32() ^ right.ToInt32());
 		case TypeCode.Int64:
-			return new Int64Constant(left.ToInt642() ^ right.ToInt642());
+			return new Int64Constant(left.ToInt64() ^ right.ToInt64());
 		case TypeCode.Single:
 			return new FloatValue(IntPtr.Size == 4 ? float.NaN : 0f);
 		case TypeCode.Double:
@@ -20,9 +20,9 @@ public partial class ArithmeticEvaluator {
 	public BoxedValue FoldOr(BoxedValue left, BoxedValue right) {
 		switch (MergeTypeCodes(left, right)) {
 		case TypeCode.Int32:
-			return new Int32Value(left.ToInt322() | right.ToInt322());
+			return new Int32Value(left.ToInt32() | right.ToInt32());
 		case TypeCode.Int64:
-			return new Int64Constant(left.ToInt642() | right.ToInt642());
+			return new Int64Constant(left.ToInt64() | right.ToInt64());
 		case TypeCode.Single:
 			return new FloatValue(IntPtr.Size == 4 ? float.NaN : 0f);
 		case TypeCode.Double:
@@ -35,9 +35,9 @@ public partial class ArithmeticEvaluator {
 	public BoxedValue FoldAnd(BoxedValue left, BoxedValue right) {
 		switch (MergeTypeCodes(left, right)) {
 		case TypeCode.Int32:
-			return new Int32Value(left.ToInt322() & right.ToInt322());
+			return new Int32Value(left.ToInt32() & right.ToInt32());
 		case TypeCode.Int64:
-			return new Int64Constant(left.ToInt642() & right.ToInt642());
+			return new Int64Constant(left.ToInt64() & right.ToInt64());
 		case TypeCode.Single:
 			return new FloatValue(IntPtr.Size == 4 ? float.NaN : 0f);
 		case TypeCode.Double:
@@ -76,13 +76,13 @@ public partial class ArithmeticEvaluator {
 			if (unsigned)
 				result = left.ToUInt64().CompareTo(right.ToUInt64());
 			else
-				result = left.ToInt642().CompareTo(right.ToInt642());
+				result = left.ToInt64().CompareTo(right.ToInt64());
 		}
 		else if (leftType == TypeCode.Int32 || rightType == TypeCode.Int32) {
 			if (unsigned)
 				result = left.ToUInt32().CompareTo(right.ToUInt32());
 			else
-				result = left.ToInt322().CompareTo(right.ToInt322());
+				result = left.ToInt32().CompareTo(right.ToInt32());
 		}
 
 		// CompareTo may return any magnitude, so the sign is reduced to exactly -1, 0 or 1.
@@ -97,9 +97,9 @@ public partial class ArithmeticEvaluator {
 		TypeCode typeCode = value.GetTypeCode();
 		// Complement is defined only for integer types; floating-point values throw.
 		if (typeCode == TypeCode.Int32)
-			return new Int32Value(~value.ToInt322());
+			return new Int32Value(~value.ToInt32());
 		if (typeCode == TypeCode.Int64)
-			return new Int64Constant(~value.ToInt642());
+			return new Int64Constant(~value.ToInt64());
 		throw new InvalidOperationException();
 	}
 
@@ -107,9 +107,9 @@ public partial class ArithmeticEvaluator {
 		switch (value.GetTypeCode()) {
 		case TypeCode.Int32:
 			// Negating int.MinValue gives int.MinValue again in an unchecked context.
-			return new Int32Value(-value.ToInt322());
+			return new Int32Value(-value.ToInt32());
 		case TypeCode.Int64:
-			return new Int64Constant(-value.ToInt642());
+			return new Int64Constant(-value.ToInt64());
 		case TypeCode.Single:
 			return new FloatValue(-value.ToSingle());
 		case TypeCode.Double:
@@ -123,13 +123,13 @@ public partial class ArithmeticEvaluator {
 		TypeCode typeCode = left.GetTypeCode();
 		if (typeCode == TypeCode.Int32) {
 			if (unsigned)
-				return new Int32Value((int)(left.ToUInt32() >> (right.ToInt322() & 31)));
-			return new Int32Value(left.ToInt322() >> (right.ToInt322() & 31));
+				return new Int32Value((int)(left.ToUInt32() >> (right.ToInt32() & 31)));
+			return new Int32Value(left.ToInt32() >> (right.ToInt32() & 31));
 		}
 		if (typeCode == TypeCode.Int64) {
 			if (unsigned)
-				return new Int64Constant((long)(left.ToUInt64() >> (right.ToInt322() & 63)));
-			return new Int64Constant(left.ToInt642() >> (right.ToInt322() & 63));
+				return new Int64Constant((long)(left.ToUInt64() >> (right.ToInt32() & 63)));
+			return new Int64Constant(left.ToInt64() >> (right.ToInt32() & 63));
 		}
 		throw new InvalidOperationException();
 	}
@@ -138,9 +138,9 @@ public partial class ArithmeticEvaluator {
 		TypeCode typeCode = left.GetTypeCode();
 		// Only the low five bits of the count are used for 32-bit values.
 		if (typeCode == TypeCode.Int32)
-			return new Int32Value(left.ToInt322() << (right.ToInt322() & 31));
+			return new Int32Value(left.ToInt32() << (right.ToInt32() & 31));
 		if (typeCode == TypeCode.Int64)
-			return new Int64Constant(left.ToInt642() << (right.ToInt322() & 63));
+			return new Int64Constant(left.ToInt64() << (right.ToInt32() & 63));
 		throw new InvalidOperationException();
 	}
 }

@@ -289,14 +289,14 @@ public partial class ArithmeticEvaluator
             return Inner.ToInt16();
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
-            return Inner.ToInt322();
+            return Inner.ToInt32();
         }
 
-        public override long ToInt642()
+        public override long ToInt64()
         {
-            return Inner.ToInt642();
+            return Inner.ToInt64();
         }
 
         public override byte ToByte()
@@ -339,14 +339,14 @@ public partial class ArithmeticEvaluator
             return Inner.ToUIntPtr();
         }
 
-        public override unsafe void* ToPointer2()
+        public override unsafe void* ToPointer()
         {
             return Pointer.ToPointer();
         }
 
-        public override object ConvertTo(Type type, bool flag)
+        public override object ConvertTo(Type type, bool isUnsigned)
         {
-            return Inner.ConvertTo(type, flag);
+            return Inner.ConvertTo(type, isUnsigned);
         }
     }
 
@@ -415,14 +415,14 @@ public partial class ArithmeticEvaluator
             return Inner.ToInt16();
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
-            return Inner.ToInt322();
+            return Inner.ToInt32();
         }
 
-        public override long ToInt642()
+        public override long ToInt64()
         {
-            return Inner.ToInt642();
+            return Inner.ToInt64();
         }
 
         public override byte ToByte()
@@ -467,14 +467,14 @@ public partial class ArithmeticEvaluator
             return Value;
         }
 
-        public override unsafe void* ToPointer2()
+        public override unsafe void* ToPointer()
         {
             return Value.ToPointer();
         }
 
-        public override object ConvertTo(Type type, bool flag)
+        public override object ConvertTo(Type type, bool isUnsigned)
         {
-            return Inner.ConvertTo(type, flag);
+            return Inner.ConvertTo(type, isUnsigned);
         }
     }
 
@@ -581,9 +581,9 @@ public partial class ArithmeticEvaluator
             return Inner.ToUInt16();
         }
 
-        public override int ToInt322()
+        public override int ToInt32()
         {
-            return Inner.ToInt322();
+            return Inner.ToInt32();
         }
 
         public override uint ToUInt32()
@@ -591,9 +591,9 @@ public partial class ArithmeticEvaluator
             return Inner.ToUInt32();
         }
 
-        public override long ToInt642()
+        public override long ToInt64()
         {
-            return Inner.ToInt642();
+            return Inner.ToInt64();
         }
 
         public override ulong ToUInt64()
@@ -620,11 +620,11 @@ public partial class ArithmeticEvaluator
             long value;
             if (IntPtr.Size != 4)
             {
-                value = ToInt642();
+                value = ToInt64();
             }
             else
             {
-                value = ToInt322();
+                value = ToInt32();
             }
             return new IntPtr(value);
         }
@@ -646,9 +646,9 @@ public partial class ArithmeticEvaluator
             return new UIntPtr(value);
         }
 
-        public override object ConvertTo(Type type, bool flag)
+        public override object ConvertTo(Type type, bool isUnsigned)
         {
-            return Inner.ConvertTo(type, flag);
+            return Inner.ConvertTo(type, isUnsigned);
         }
     }
 

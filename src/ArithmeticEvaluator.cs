@@ -27,8 +27,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        int a = left.ToInt322();
-                        int b = right.ToInt322();
+                        int a = left.ToInt32();
+                        int b = right.ToInt32();
                         // Signed checked subtraction throws on int.MinValue - 1, while the
                         // unchecked form wraps to int.MaxValue.
                         result = checkOverflow ? checked(a - b) : unchecked(a - b);
@@ -46,8 +46,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        int a = left.ToInt322();
-                        int b = right.ToInt322();
+                        int a = left.ToInt32();
+                        int b = right.ToInt32();
                         offset = checkOverflow ? checked(a - b) : unchecked(a - b);
                     }
                     // The result keeps the CLR pointer type of whichever operand carries the
@@ -73,8 +73,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        long a = left.ToInt642();
-                        long b = right.ToInt642();
+                        long a = left.ToInt64();
+                        long b = right.ToInt64();
                         result = checkOverflow ? checked(a - b) : unchecked(a - b);
                     }
                     return new Int64Constant(result);
@@ -90,8 +90,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        long a = left.ToInt642();
-                        long b = right.ToInt642();
+                        long a = left.ToInt64();
+                        long b = right.ToInt64();
                         offset = checkOverflow ? checked(a - b) : unchecked(a - b);
                     }
                     BoxedAccessor pointer = (BoxedAccessor)(left.GetTypeCode() != typeCode ? right : left);
@@ -143,8 +143,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        int a = left.ToInt322();
-                        int b = right.ToInt322();
+                        int a = left.ToInt32();
+                        int b = right.ToInt32();
                         result = checkOverflow ? checked(a * b) : unchecked(a * b);
                     }
                     return new Int32Value(result);
@@ -160,8 +160,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        long a = left.ToInt642();
-                        long b = right.ToInt642();
+                        long a = left.ToInt64();
+                        long b = right.ToInt64();
                         result = checkOverflow ? checked(a * b) : unchecked(a * b);
                     }
                     return new Int64Constant(result);
@@ -205,8 +205,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        int a = left.ToInt322();
-                        int b = right.ToInt322();
+                        int a = left.ToInt32();
+                        int b = right.ToInt32();
                         result = a / b;
                     }
                     return new Int32Value(result);
@@ -222,8 +222,8 @@ public partial class ArithmeticEvaluator
                     }
                     else
                     {
-                        long a = left.ToInt642();
-                        long b = right.ToInt642();
+                        long a = left.ToInt64();
+                        long b = right.ToInt64();
                         result = a / b;
                     }
                     return new Int64Constant(result);
@@ -261,8 +261,8 @@ public partial class ArithmeticEvaluator
                 uint b = right.ToUInt32();
                 return new Int32Value(unchecked((int)(a % b)));
             }
-            int x = left.ToInt322();
-            int y = right.ToInt322();
+            int x = left.ToInt32();
+            int y = right.ToInt32();
             // The C# remainder takes the sign of the dividend, e.g. -7 % 3 is -1; a zero divisor
             // throws DivideByZeroException.
             return new Int32Value(x % y);
@@ -277,8 +277,8 @@ public partial class ArithmeticEvaluator
                 // result is always below the divisor read as unsigned.
                 return new Int64Constant(unchecked((long)(a % b)));
             }
-            long x = left.ToInt642();
-            long y = right.ToInt642();
+            long x = left.ToInt64();
+            long y = right.ToInt64();
             return new Int64Constant(x % y);
         }
         throw new InvalidOperationException();

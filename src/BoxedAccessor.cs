@@ -44,7 +44,7 @@ public sealed class BoxedAccessor : ObjectFrame
         Value = value;
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
         return unchecked((int)ToUInt64());
     }
@@ -54,7 +54,7 @@ public sealed class BoxedAccessor : ObjectFrame
         return unchecked((uint)ToUInt64());
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
         return unchecked((long)ToUInt64());
     }

@@ -36,12 +36,12 @@ public abstract class BoxedValue
         throw new InvalidOperationException();
     }
 
-    public virtual int ToInt322()
+    public virtual int ToInt32()
     {
         throw new InvalidOperationException();
     }
 
-    public virtual long ToInt642()
+    public virtual long ToInt64()
     {
         throw new InvalidOperationException();
     }
@@ -86,12 +86,12 @@ public abstract class BoxedValue
         throw new InvalidOperationException();
     }
 
-    public virtual unsafe void* ToPointer2()
+    public virtual unsafe void* ToPointer()
     {
         throw new InvalidOperationException();
     }
 
-    public virtual object ConvertTo(Type type, bool flag)
+    public virtual object ConvertTo(Type type, bool isUnsigned)
     {
         throw new InvalidOperationException();
     }

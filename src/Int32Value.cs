@@ -49,12 +49,12 @@ public sealed class Int32Value : BoxedValue
         return unchecked((short)Value);
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
         return Value;
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
         return Value;
     }
@@ -102,10 +102,10 @@ public sealed class Int32Value : BoxedValue
         return new UIntPtr(ToUInt32());
     }
 
-    public override object ConvertTo(Type type, bool flag)
+    public override object ConvertTo(Type type, bool isUnsigned)
     {
-        // With flag set the value is widened as unsigned; the 64-bit node then keeps the low
-        // bits for narrower targets.
-        return new Int64Constant(flag ? ToUInt32() : Value).ConvertTo(type, false);
+        // With isUnsigned set the value is widened as unsigned; the 64-bit node then keeps the
+        // low bits for narrower targets.
+        return new Int64Constant(isUnsigned ? ToUInt32() : Value).ConvertTo(type, false);
     }
 }

@@ -49,12 +49,12 @@ public sealed class Int64Constant : BoxedValue
         return unchecked((short)Value);
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
         return unchecked((int)Value);
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
         return Value;
     }
@@ -100,14 +100,14 @@ public sealed class Int64Constant : BoxedValue
     }
 
     /// <summary>
-    /// With flag set, the bits are read as unsigned for a floating target; narrower targets keep
-    /// the low bits either way.
+    /// With isUnsigned set, the bits are read as unsigned for a floating target; narrower targets
+    /// keep the low bits either way.
     /// </summary>
-    public override object ConvertTo(Type type, bool flag)
+    public override object ConvertTo(Type type, bool isUnsigned)
     {
         if (type.IsEnum)
         {
-            return Enum.ToObject(type, ConvertTo(Enum.GetUnderlyingType(type), flag));
+            return Enum.ToObject(type, ConvertTo(Enum.GetUnderlyingType(type), isUnsigned));
         }
         if (type == typeof(IntPtr))
         {
@@ -128,17 +128,17 @@ public sealed class Int64Constant : BoxedValue
             case TypeCode.UInt16:
                 return ToUInt16();
             case TypeCode.Int32:
-                return ToInt322();
+                return ToInt32();
             case TypeCode.UInt32:
                 return ToUInt32();
             case TypeCode.Int64:
-                return ToInt642();
+                return ToInt64();
             case TypeCode.UInt64:
                 return ToUInt64();
             case TypeCode.Single:
-                return flag ? (float)ToUInt64() : ToSingle();
+                return isUnsigned ? (float)ToUInt64() : ToSingle();
             case TypeCode.Double:
-                return flag ? (double)ToUInt64() : ToDouble();
+                return isUnsigned ? (double)ToUInt64() : ToDouble();
             default:
                 throw new InvalidOperationException();
         }

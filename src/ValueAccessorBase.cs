@@ -65,9 +65,9 @@ public abstract class ValueAccessorBase : BoxedValue
         return CreateValueNode().Normalize();
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
-        return CreateValueNode().ToInt322();
+        return CreateValueNode().ToInt32();
     }
 
     public override uint ToUInt32()
@@ -75,9 +75,9 @@ public abstract class ValueAccessorBase : BoxedValue
         return CreateValueNode().ToUInt32();
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
-        return CreateValueNode().ToInt642();
+        return CreateValueNode().ToInt64();
     }
 
     public override ulong ToUInt64()

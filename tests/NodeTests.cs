@@ -24,7 +24,7 @@ public class NodeTests
     {
         Assert.Equal(99L, Evaluator.Subtract(new ArithmeticEvaluator.IntPtrValue(new IntPtr(100)), new Int64Constant(1), false, false).GetValue());
         ArithmeticEvaluator.UIntPtrNode high = new ArithmeticEvaluator.UIntPtrNode(new UIntPtr(ulong.MaxValue));
-        Assert.Equal(-1L, high.ToInt642());
+        Assert.Equal(-1L, high.ToInt64());
         Assert.Equal(ulong.MaxValue, high.ToUInt64());
         Assert.Equal(ulong.MaxValue - 1, Evaluator.Subtract(high, new Int64Constant(1), false, true).ToUInt64());
         ArithmeticEvaluator.IntPtrValue minusOne = new ArithmeticEvaluator.IntPtrValue(new IntPtr(-1));
@@ -43,7 +43,7 @@ public class NodeTests
         Assert.Equal(4, Evaluator.Subtract(friday, new Int32Value(1), false, false).GetValue());
         Assert.IsType<Int32Value>(friday.Normalize());
         Assert.Throws<ArgumentException>(() => new ArithmeticEvaluator.EnumNode(null));
-        Assert.Equal(-1, new ArithmeticEvaluator.EnumNode(Wide.Max).ToInt322());
+        Assert.Equal(-1, new ArithmeticEvaluator.EnumNode(Wide.Max).ToInt32());
     }
 
     [Fact]
