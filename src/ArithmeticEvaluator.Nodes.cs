@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 public partial class ArithmeticEvaluator
 {
-    public sealed partial class DelegatingNode : ValueAccessorBase
+    public sealed class DelegatingNode : ValueAccessorBase
     {
         private BoxedValue Target;
 
@@ -43,7 +43,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    public sealed partial class PairNode : ValueAccessorBase
+    public sealed class PairNode : ValueAccessorBase
     {
         private BoxedValue First;
         private BoxedValue Second;
@@ -87,7 +87,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    public sealed partial class FieldNode : ValueAccessorBase
+    public sealed class FieldNode : ValueAccessorBase
     {
         private FieldInfo Field;
         private object Instance;
@@ -156,9 +156,7 @@ public partial class ArithmeticEvaluator
 
         public override UIntPtr ToUIntPtr()
         {
-            Type[] parameterTypes = new Type[2];
-            parameterTypes[0] = Array.GetType();
-            parameterTypes[1] = typeof(int);
+            Type[] parameterTypes = { Array.GetType(), typeof(int) };
             // Builds a throwaway method at each call: ldelema takes the address of element Index
             // in the array's element type, and conv.u turns that managed reference into an
             // unmanaged pointer-sized integer. Passing true skips visibility checks so any element
@@ -170,17 +168,14 @@ public partial class ArithmeticEvaluator
             il.Emit(OpCodes.Ldelema, Array.GetType().GetElementType());
             il.Emit(OpCodes.Conv_U);
             il.Emit(OpCodes.Ret);
-            object[] arguments = new object[2];
-            arguments[0] = Array;
-            arguments[1] = Index;
             // The address is not pinned, so it is only meaningful while the array stays where it
             // is; an Index outside the array makes the invoked method fail rather than return an
             // address.
-            return (UIntPtr)method.Invoke(null, arguments);
+            return (UIntPtr)method.Invoke(null, new object[] { Array, Index });
         }
     }
 
-    public sealed partial class MethodNode : ObjectFrame
+    public sealed class MethodNode : ObjectFrame
     {
         private MethodBase Method;
 
@@ -222,7 +217,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    public sealed partial class IntPtrValue : ObjectFrame
+    public sealed class IntPtrValue : ObjectFrame
     {
         private IntPtr Pointer;
         private BoxedValue Inner;
@@ -652,7 +647,7 @@ public partial class ArithmeticEvaluator
         }
     }
 
-    public sealed partial class PointerReference : ValueAccessorBase
+    public sealed class PointerReference : ValueAccessorBase
     {
         private IntPtr Pointer;
         private System.Type ValueType;

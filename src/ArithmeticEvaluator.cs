@@ -57,8 +57,7 @@ public partial class ArithmeticEvaluator
                     // The IntPtr constructor taking an int sign-extends, so a negative 32-bit
                     // offset becomes a high address on a 64-bit process.
                     IntPtr address = new IntPtr(offset);
-                    object boxed = Pointer.Box(address.ToPointer(), pointer.GetClrType());
-                    return new BoxedAccessor(boxed, pointer.GetClrType());
+                    return new BoxedAccessor(Pointer.Box(address.ToPointer(), pointer.GetClrType()), pointer.GetClrType());
                 }
             case TypeCode.Int64:
                 {
